@@ -30,7 +30,7 @@ namespace GarreMex.SMS.Twilio
 
 			SmsStatus status = SmsStatus.Unknown;
 			// attempt to find sms status
-			Match match = Regex.Match(request.ContentText, "MessageStatus=(.*?)&");
+			Match match = Regex.Match(request.ContentText, "MessageStatus=([^&]*)");
 			// we've got a match and can parse it
 			if (match.Success && Enum.TryParse<SmsStatus>(match.Groups[1].Value, true, out SmsStatus parsed))
 				status = parsed;

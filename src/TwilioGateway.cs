@@ -30,7 +30,7 @@ namespace GarreMex.SMS.Twilio
 				return new HttpResponse("unknown message ID");
 
 			var status = SmsStatus.Undefined;
-			var match = Regex.Match(request.ContentText, "MessageStatus=(.*?)&");
+			var match = Regex.Match(request.ContentText, "MessageStatus=([^&]*)");
 			if (match.Success && Enum.TryParse<SmsStatus>(match.Groups[1].Value, true, out var twilioStatus))
 				status = twilioStatus;
 

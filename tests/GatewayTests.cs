@@ -16,7 +16,7 @@ namespace GarreMex.SMS.Twilio.Tests
 			var updates = new List<SmsStatusInfo>();
 			gateway.Callback = updates.Add;
 			var id = Guid.NewGuid();
-			Assert.Equal("ok", gateway.HandleCallback(new($"/a/{id}?b=c", "SmsStatus=delivered&MessageStatus=delivered&To=1")).Text);
+			Assert.Equal("ok", gateway.HandleCallback(new($"/a/{id}?b=c", "SmsStatus=sent&To=1&MessageStatus=delivered")).Text);
 			gateway.HandleCallback(new($"/a/{id}", "MessageStatus=lost&"));
 			Assert.Equal("unknown message ID", gateway.HandleCallback(new("/a/x", "MessageStatus=sent&")).Text);
 			Assert.Equal([new(id, SmsStatus.Delivered), new(id, SmsStatus.Undefined)], updates);
