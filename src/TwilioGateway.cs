@@ -45,9 +45,7 @@ namespace GarreMex.SMS.Twilio
 
 			Uri.TryCreate($"{callbackUrl}/{sms.MessageID}", UriKind.Absolute, out var uri);
 
-			var body = sms.Message;
-			var sender = new PhoneNumber(CurrentConfig.Sender);
-			MessageResource.Create(Helper.OverridePhoneNumber(sms.Recipient, CurrentConfig.OverrideRecipient), from: sender, body: body, statusCallback: uri);
+			MessageResource.Create(Helper.OverridePhoneNumber(sms.Recipient, CurrentConfig.OverrideRecipient), from: new PhoneNumber(CurrentConfig.Sender), body: sms.Message, statusCallback: uri);
 		}
 	}
 }
