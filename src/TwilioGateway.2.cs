@@ -20,9 +20,9 @@ namespace GarreMex.SMS.Twilio
 		{
 			// request URI will be something like MessageStatusUpdate/Template/<key> fetch out <key>
 			string rawRequest = request.FullRequestLine;
-			int qq = rawRequest.IndexOf('?');
-			if (qq != -1)
-				rawRequest = rawRequest[..qq];
+			int queryStart = rawRequest.IndexOf('?');
+			if (queryStart != -1)
+				rawRequest = rawRequest[..queryStart];
 			string[] parts = rawRequest.Split('/', StringSplitOptions.RemoveEmptyEntries);
 			// get the key (message id)
 			if (!Guid.TryParse(parts[^1], out Guid messageId))
