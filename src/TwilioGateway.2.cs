@@ -42,7 +42,7 @@ namespace GarreMex.SMS.Twilio
 		public override void SendMessage(SmsInfo sms, string callbackUrl)
 		{
 			TwilioClient.Init(CurrentConfig.AccountSID, CurrentConfig.AuthenticationToken);
-			MessageResource result = MessageResource.Create(
+			MessageResource.Create(
 				Helper.OverridePhoneNumber(sms.Recipient, CurrentConfig.OverrideRecipient),
 				from: CurrentConfig.Sender,
 				body: sms.Message,
